@@ -314,6 +314,8 @@ namespace BrariRel
             }
         }
 
+        private static readonly object _logLock = new object();
+
         /// <summary>
         /// Appends to BrariRel.log in the current directory with a "yyyy-MM-dd - HH:mm.ss &gt; "
         /// prefix on a 24-hour clock.
@@ -323,6 +325,8 @@ namespace BrariRel
             try
             {
                 string path = Path.Combine(Directory.GetCurrentDirectory(), "BrariRel.log");
+                // download threads log at the same time, and a second writer would fail to open the file
+                lock (_logLock)
                 using (StreamWriter sw = File.AppendText(path))
                 {
                     string logging = string.Format("{0}-{1:D2}-{2:D2} - {3:D2}:{4:D2}.{5:D2} > ", DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
