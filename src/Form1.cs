@@ -352,8 +352,8 @@ namespace BrariRel
                 Thread t = new Thread(() =>
                 {
                     WebClient wcIni = new WebClient();
-                    wcIni.DownloadFileAsync(new Uri("https://www.garvinix.example/download/Tools/brarirel.ini"), _iniSettings.iniFullPath);
                     wcIni.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadIniComplete);
+                    wcIni.DownloadFileAsync(new Uri("https://www.garvinix.example/download/Tools/brarirel.ini"), _iniSettings.iniFullPath);
                 });
                 t.Start();
 
@@ -386,9 +386,9 @@ namespace BrariRel
                         WebClient wc = new WebClient();
                         wc.DownloadProgressChanged += new DownloadProgressChangedEventHandler(client_DownloadProgressChanged);
                         var dest = _iniSettings.downloadPathName + file.programName;
-                        wc.DownloadFileAsync(new System.Uri(file.url), _iniSettings.downloadPathName + file.programName);
                         wc.DownloadFileCompleted += new AsyncCompletedEventHandler(client_DownloadFileCompleted);
                         file.hash = wc.GetHashCode().ToString();
+                        wc.DownloadFileAsync(new System.Uri(file.url), _iniSettings.downloadPathName + file.programName);
                         wc.QueryString.Add("Hash", file.hash);
                     });
                     threads.Add(t, false);
@@ -415,7 +415,7 @@ namespace BrariRel
 
         private void client_DownloadFileCompleted(Object sender, AsyncCompletedEventArgs e)
         {
-            string hashCompletedFile = ((WebClient)sender).QueryString["Hash"];
+            string hashCompletedFile = sender.GetHashCode().ToString();
             IniPackageSection fileCompleted = _iniSettings.section.Find(f => f.hash == hashCompletedFile);
             if (e.Error == null)
             {
