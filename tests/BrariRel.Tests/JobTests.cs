@@ -27,6 +27,7 @@ namespace BrariRel.Tests
             Assert.Contains(log, l => l.EndsWith("> -P (prepare USB stick) parameter detected"));
             Assert.Contains(log, l => l.EndsWith("> -A (skip admin check) parameter detected"));
             Assert.Contains(log, l => l.EndsWith("> -C parameter sets countrycode to NL"));
+            Assert.Contains(log, l => l.EndsWith("> -I parameter sets ini path " + settings.iniFullPath));
 
             settings = new IniSettings(new[] { "BRARIREL.EXE" });
             Assert.False(settings.skipAdmin || settings.Prepare || settings.UseLocalIniFile);
