@@ -389,7 +389,6 @@ namespace BrariRel
                         wc.DownloadFileCompleted += new AsyncCompletedEventHandler(client_DownloadFileCompleted);
                         file.hash = wc.GetHashCode().ToString();
                         wc.DownloadFileAsync(new System.Uri(file.url), _iniSettings.downloadPathName + file.programName);
-                        wc.QueryString.Add("Hash", file.hash);
                     });
                     threads.Add(t, false);
                     t.Start();
