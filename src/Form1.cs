@@ -51,6 +51,7 @@ namespace BrariRel
         private bool doInstallNvda = true;
         private int osVersionMajor = 0;
         private int osVersionMinor = 0;
+        private long progressTicks = 0;
         private string isElevated = "Check skipped";
         private string username = "Check skipped";
         private string isAdmin = "Check skipped";
@@ -433,8 +434,7 @@ namespace BrariRel
                 MessageBox.Show(_("Error while downloading file:") + " \n " + e.Error.Message + " \n " + nogwat + " \n File does not exist or webiste may be blocked.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 try
                 {
-                    PanelDownload.Hide();
-                    PanelSelect.Show();
+                    this.BeginInvoke((MethodInvoker)delegate () { PanelDownload.Hide(); PanelSelect.Show(); });
                 }
                 catch (Exception ex)
                 {
@@ -521,6 +521,8 @@ namespace BrariRel
                         }
                         catch (Exception e)
                         {
+                            WriteLog("Error installing add-on " + fileFound.programName + ": " + e.Message);
+                            MessageBox.Show(_("Error:") + " " + e.Message + " \n " + fileFound.programName, _("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
                     }
                     else
@@ -649,8 +651,9 @@ namespace BrariRel
                 string fileHash = sender.GetHashCode().ToString();
                 IniPackageSection inipkgSection= _iniSettings.section.Find(f => f.hash == fileHash);
                 inipkgSection.totalBytes = e.TotalBytesToReceive;                
-                if (ticks % 500 == 0)
+                if (ticks - progressTicks >= 500 * TimeSpan.TicksPerMillisecond)
                 {
+                    progressTicks = ticks;
                     try
                     {
                         inipkgSection.bytesRead = (Int64)e.BytesReceived;                    
@@ -713,7 +716,7 @@ namespace BrariRel
                         if (!(lblNvdaIsInstalled.Text.ToUpper().IndexOf("NVDA") > -1))
                         {
                             foundGroup.Checked = true;
-                            foundGroup.Enabled = !((CheckBox)sender).Checked;
+                            foundGroup.Enabled = !((sender as CheckBox)?.Checked ?? ((RadioButton)sender).Checked);
                         }
                     }
                     else
@@ -732,7 +735,7 @@ namespace BrariRel
                                     if (r.Name == index.ToString())
                                     {
                                         r.Checked = true;
-                                        g.Enabled = !((CheckBox)sender).Checked;
+                                        g.Enabled = !((sender as CheckBox)?.Checked ?? ((RadioButton)sender).Checked);
                                     }
                                 }
                             }
@@ -773,8 +776,7 @@ namespace BrariRel
         private void txtFileBrowse_DragDrop(object sender, DragEventArgs e)
         {
             string[] files = (string[])e.Data.GetData(DataFormats.FileDrop, false);
-            string filenames = "";
-            foreach (string file in files) filenames = (filenames + (" " + file));
+            string filenames = files[0];
             txtFileBrowse.Text = filenames;
             DoLicense(filenames);         
         }
@@ -915,6 +917,13 @@ namespace BrariRel
                        
                     }
                 }
+                if (!usaExists && endLine == 0)
+                {
+                    //no [vision] yet: add it at the end
+                    visionLine = currentNvdaIni.Count();
+                    endLine = visionLine + 1;
+                    currentNvdaIni.Add("[vision]");
+                }
                 if ((endLine - visionLine) == 1 || !usaExists)
                 {
                     //copy old ini file up to [vision]
@@ -942,7 +951,8 @@ namespace BrariRel
                     }
                     //stop nvda
                     Process[] processList = Process.GetProcesses();
-                    processList.Where(x => x.ProcessName.ToLower().StartsWith("nvda")).ToList().ForEach(x => x.Kill());
+                    //a process that exits meanwhile throws on its name or kill, and ending this thread would end the installer
+                    foreach (Process x in processList) try { if (x.ProcessName.ToLower().StartsWith("nvda")) x.Kill(); } catch (InvalidOperationException) { }
                     Thread.Sleep(3000);
                     //write nvda.ini
                     File.WriteAllLines(nvdaConfig, newNvdaIni);

@@ -275,14 +275,14 @@ namespace BrariRel
         }
 
         /// <summary>
-        /// Process.Start returns null when no new process is started, and reading Id then throws.
+        /// Process.Start returns null when no new process is started, and waiting then throws.
         /// </summary>
         public static void RunCommand(string command, bool waitforexit)
         {
             var process = Process.Start(command);
             if (waitforexit)
             {
-                Process.GetProcessById(process.Id).WaitForExit();
+                process.WaitForExit();
             }
         }
 
@@ -450,7 +450,16 @@ namespace BrariRel
             {
                 
                 _useLocalIniFile = true;
-                _iniFullPath = Path.Combine(args[(args.IndexOf("I"))-0+1], "BrariRel.ini");
+                try
+                {
+                    _iniFullPath = Path.Combine(args[(args.IndexOf("I"))-0+1], "BrariRel.ini");
+                }
+                catch (Exception)
+                {
+                    MessageBox.Show(@"Error: Incorrect -I value given.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    WriteLog(@"Incorrect value for -I parameter.");
+                    Environment.Exit(10);
+                }
                 WriteLog("-I parameter sets ini path " + _iniFullPath);
 
             }

@@ -141,7 +141,12 @@ Unknown = 4
         /// <summary>Shows Form1 with these arguments and waits until its ini is read.</summary>
         public static Form1 Start(params string[] args)
         {
-            args = Args(Ini, args);
+            return StartWith(Ini, args);
+        }
+
+        public static Form1 StartWith(string ini, params string[] args)
+        {
+            args = Args(ini, args);
             MethodLib.ParseParameters(args);
             var form = new Form1();
             MethodLib.ParseParameters(args);

@@ -111,6 +111,14 @@ namespace BrariRel.Tests
             {
                 Registry.LocalMachine.DeleteSubKeyTree(NvdaKey);
             }
+            // a radio button whose package has a mandatory one checks that package and locks its group
+            using (var form = StartWith(Ini.Replace("nvda-beta.exe\nHasMandatory = -1\nGroup = 1", "nvda-beta.exe\nHasMandatory = 0\nGroup = 2"), "-C", "NL"))
+            {
+                Get<Button>(form, "btnContinue").PerformClick();
+                Assert.True(Get<RadioButton>(form, "0").Checked && Get<RadioButton>(form, "1").Checked);
+                Assert.False(Get<GroupBox>(form, "1").Enabled);
+                Assert.True(Get<GroupBox>(form, "2").Enabled);
+            }
         }
 
         [Fact]
@@ -153,6 +161,22 @@ namespace BrariRel.Tests
                 var lines = File.ReadAllLines(nvdaIni);
                 Assert.Equal(new[] { "[vision]", "\t[[usa]]", "\t\tmagnificationLevel = 2.0" }, lines.Skip(3).Take(3));
                 Assert.Equal(new[] { "\t[[NVDAHighlighter]]", "\t\thighlightFocus = True", "[speech]", "\tsynth = espeak" }, lines.Skip(lines.Length - 4));
+            }
+            // an add-on that is no archive is reported; an nvda.ini without [vision] gets one at its end
+            var noVision = new[] { "schemaVersion = 2", "[general]", "\tlanguage = Windows", "\tsaveConfigurationOnExit = True", "[speech]", "\tsynth = espeak" };
+            File.WriteAllLines(nvdaIni, noVision);
+            using (var form = StartWith(Ini.Replace("{0}/magnifier.nvda-addon", "{0}/future.exe"), "-C", "DE"))
+            {
+                Get<Button>(form, "btnContinue").PerformClick();
+                Get<CheckBox>(form, "2").Checked = true;
+                Get<CheckBox>(form, "4").Checked = true;
+                Get<Button>(form, "btnNextToDownload").PerformClick();
+                Until(() => Get<Button>(form, "btnStartInstall").Enabled);
+                Assert.Contains("magnifier.nvda-addon", MessageText(Get<Button>(form, "btnStartInstall").PerformClick));
+                Until(() => File.ReadAllText(nvdaIni).Contains("[[usa]]"));
+                var lines = File.ReadAllLines(nvdaIni);
+                Assert.Equal(noVision.Concat(new[] { "[vision]", "\t[[usa]]", "\t\tmagnificationLevel = 2.0" }), lines.Take(9));
+                Assert.Equal(16, lines.Length);
             }
         }
 
