@@ -366,7 +366,6 @@ namespace BrariRel
             WriteLog("Starting download");
             lblDownload.Text = _iniSettings.Prepare ? _("Preparing USB stick... Please wait...") : _("Downloading...");
             btnStartInstall.Text = _iniSettings.Prepare ? _("&Close") : _("Start &install");
-            var threads = new Dictionary<Thread, bool>();
             foreach (IniPackageSection file in _iniSettings.section.Where(f => f.isSelected))
             {
                 if (RunFromUSBStick() && File.Exists(_iniSettings.downloadPathName + file.programName))
@@ -386,12 +385,10 @@ namespace BrariRel
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                         WebClient wc = new WebClient();
                         wc.DownloadProgressChanged += new DownloadProgressChangedEventHandler(client_DownloadProgressChanged);
-                        var dest = _iniSettings.downloadPathName + file.programName;
                         wc.DownloadFileCompleted += new AsyncCompletedEventHandler(client_DownloadFileCompleted);
                         file.hash = wc.GetHashCode().ToString();
                         wc.DownloadFileAsync(new System.Uri(file.url), _iniSettings.downloadPathName + file.programName);
                     });
-                    threads.Add(t, false);
                     t.Start();
                 }
 
@@ -430,8 +427,7 @@ namespace BrariRel
             else
             {
                 WriteLog("Error downloading file: " + e.Error.Message + " for url " + fileCompleted.url + " ");
-                string nogwat = fileCompleted.url;
-                MessageBox.Show(_("Error while downloading file:") + " \n " + e.Error.Message + " \n " + nogwat + " \n File does not exist or webiste may be blocked.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(_("Error while downloading file:") + " \n " + e.Error.Message + " \n " + fileCompleted.url + " \n File does not exist or webiste may be blocked.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 try
                 {
                     this.BeginInvoke((MethodInvoker)delegate () { PanelDownload.Hide(); PanelSelect.Show(); });
@@ -454,8 +450,6 @@ namespace BrariRel
             foreach (IniPackageSection file in _iniSettings.section.Where(f => f.completed))
             {
 
-                int fileCompletedIndex = (_iniSettings.section.IndexOf(file));
-                IniPackageSection fileCompleted = _iniSettings.section[fileCompletedIndex];
                 IniPackageSection fileFound = _iniSettings.section.Find(inisetting => inisetting.programName == file.programName);
 
                 string ext = GetFileExtension(fileFound.programName);
@@ -846,8 +840,8 @@ namespace BrariRel
             string message = "Version: " + _iniSettings.GetVersion();
             message += " \n ini version: " +  _iniSettings.iniVersion;
             message += " \n Countrycode: " + countryCode;
-            string nogwat = RunFromUSBStick() ? "Yes" : "No";
-            message += " \n Run from USB: " + nogwat;
+            string runFromUsb = RunFromUSBStick() ? "Yes" : "No";
+            message += " \n Run from USB: " + runFromUsb;
             message += " \n";
             message += " \n Downloadpath: " + _iniSettings.downloadPathName;
             message += " \n ini path: " + _iniSettings.iniFullPath;
