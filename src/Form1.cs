@@ -46,7 +46,7 @@ namespace BrariRel
         private Label lblSelectVDLic;
         private Button btnAbout;
         private BrariRel.Model.IniSettings _iniSettings
-            = new Model.IniSettings(GetCommandLineArgs()) { };
+            = new Model.IniSettings(GetCommandLineArgs());
 
         private bool doInstallNvda = true;
         private int osVersionMajor = 0;
@@ -279,12 +279,12 @@ namespace BrariRel
                 {
 
 
-                    bool gbExists = (from GroupBox g in PanelSelect.Controls.OfType<GroupBox>() where g.Name == section.@group.ToString() select g).Any();
+                    bool gbExists = (from g in PanelSelect.Controls.OfType<GroupBox>() where g.Name == section.@group.ToString() select g).Any();
                     if (gbExists)
                     {
-                        GroupBox gb = (from GroupBox g in PanelSelect.Controls.OfType<GroupBox>().ToList() where g.Name == section.@group.ToString() select g).First();
-                        int newGbWidthForRadio = (from RadioButton w in gb.Controls.OfType<RadioButton>().ToList() select w.Text.Length * 8).Sum() + 25;
-                        int newGbTopForRadio = (from RadioButton r in gb.Controls.OfType<RadioButton>().ToList() select r.Top).First();
+                        GroupBox gb = (from g in PanelSelect.Controls.OfType<GroupBox>().ToList() where g.Name == section.@group.ToString() select g).First();
+                        int newGbWidthForRadio = (from w in gb.Controls.OfType<RadioButton>().ToList() select w.Text.Length * 8).Sum() + 25;
+                        int newGbTopForRadio = (from r in gb.Controls.OfType<RadioButton>().ToList() select r.Top).First();
                         RadioButton radBtn = new RadioButton();
                         radBtn.Name = _iniSettings.section.IndexOf(section).ToString();
 
@@ -294,7 +294,7 @@ namespace BrariRel
                         radBtn.Location = new Point(newGbWidthForRadio, newGbTopForRadio);
                         radBtn.CheckedChanged += new EventHandler(RadCheckedChangedHandler);
                         gb.Controls.Add(radBtn);
-                        gb.Width = (from RadioButton r in gb.Controls.OfType<RadioButton>().ToList() select r.Text.Length * 16).Sum();
+                        gb.Width = (from r in gb.Controls.OfType<RadioButton>().ToList() select r.Text.Length * 16).Sum();
                     }
                     else
                     {
@@ -330,7 +330,7 @@ namespace BrariRel
 
                         gb.Controls.Add(radBtn);
                         PanelSelect.Controls.Add(gb);
-                        gb.Width = (from RadioButton r in gb.Controls.OfType<RadioButton>().ToList() select r.Text.Length * 8).Sum();
+                        gb.Width = (from r in gb.Controls.OfType<RadioButton>().ToList() select r.Text.Length * 8).Sum();
                         newTop += 25;
 
                     }
@@ -402,7 +402,7 @@ namespace BrariRel
             {
                 WriteLog("All files downloaded");
                 progressBar1.Value = 100;
-                lblDownload.Text = _iniSettings.Prepare ? _("USB stick ready. All files downloaded.") : _("Download complete."); ;
+                lblDownload.Text = _iniSettings.Prepare ? _("USB stick ready. All files downloaded.") : _("Download complete.");
                 btnStartInstall.Enabled = true;
                 btnStartInstall.Focus();
                 return true;
@@ -650,7 +650,7 @@ namespace BrariRel
                     progressTicks = ticks;
                     try
                     {
-                        inipkgSection.bytesRead = (Int64)e.BytesReceived;                    
+                        inipkgSection.bytesRead = e.BytesReceived;                    
                         Double totalBytes = _iniSettings.section.Sum(t => Convert.ToInt64(t.totalBytes));
                         Double BytesReceivedFromFiles = _iniSettings.section.Sum(r => Convert.ToInt64(r.bytesRead));
                         Double p = BytesReceivedFromFiles / totalBytes * 100;

@@ -27,7 +27,7 @@ namespace BrariRel
         /// </summary>
         public static string GetFileExtension(string fileName)
         {
-            return fileName.Substring(fileName.LastIndexOf('.') + 1) ?? string.Empty;
+            return fileName.Substring(fileName.LastIndexOf('.') + 1);
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace BrariRel
             // Takes the third child of the first query element by position, so it depends on the
             // reply's element order. A reply without a query element throws here. The code is
             // stored as received, without upper-casing.
-            _countryCode = x[0].ChildNodes[2].InnerText.ToString();
+            _countryCode = x[0].ChildNodes[2].InnerText;
             return _countryCode;
         }
         
@@ -249,7 +249,7 @@ namespace BrariRel
 
                 // The target is %AppData%\nvda\vocalizer_license.ini, overwritten if present. The
                 // nvda folder must already exist, since File.Copy does not create it.
-                string vocalizerIni = System.Environment.ExpandEnvironmentVariables("%AppData%"); ;
+                string vocalizerIni = System.Environment.ExpandEnvironmentVariables("%AppData%");
                 vocalizerIni = Path.Combine(vocalizerIni, @"nvda"); 
                 vocalizerIni = Path.Combine(vocalizerIni, "vocalizer_license.ini");
                 File.Copy(licenseFile, vocalizerIni, true);
@@ -452,7 +452,7 @@ namespace BrariRel
                 _useLocalIniFile = true;
                 try
                 {
-                    _iniFullPath = Path.Combine(args[(args.IndexOf("I"))-0+1], "BrariRel.ini");
+                    _iniFullPath = Path.Combine(args[(args.IndexOf("I")) + 1], "BrariRel.ini");
                 }
                 catch (Exception)
                 {
