@@ -189,6 +189,18 @@ Unknown = 4
             return text;
         }
 
+        /// <summary>
+        /// Waits by size until the installer has rewritten the file, then reads it. Polling its text
+        /// would hold it open, and under Mono the installer's write then fails with a sharing violation.
+        /// </summary>
+        public static string[] LinesOnceLonger(string path, long length)
+        {
+            Until(() => new FileInfo(path).Length > length);
+            string[] lines = null;
+            Until(() => { try { lines = File.ReadAllLines(path); return true; } catch (IOException) { return false; } });
+            return lines;
+        }
+
         public static IEnumerable<string> Downloaded(Form1 form)
         {
             return Directory.GetFiles(form.downloadPathName).Select(Path.GetFileName).OrderBy(f => f);

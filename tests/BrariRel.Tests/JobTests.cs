@@ -142,6 +142,7 @@ namespace BrariRel.Tests
         {
             string nvdaIni = Path.Combine(AppData, "nvda", "nvda.ini");
             File.WriteAllLines(nvdaIni, new[] { "schemaVersion = 2", "[general]", "\tlanguage = Windows", "[vision]", "\t[[NVDAHighlighter]]", "\t\thighlightFocus = True", "[speech]", "\tsynth = espeak" });
+            long length = new FileInfo(nvdaIni).Length;
             File.Delete("nvda-ran.txt");
             using (var form = Start("-C", "DE"))
             {
@@ -157,14 +158,14 @@ namespace BrariRel.Tests
                 Assert.True(Get<Button>(form, "btnClose").Enabled);
                 Assert.True(File.Exists(Path.Combine(AppData, "nvda", "addons", "magnifier", "manifest.ini")));
                 Assert.True(File.Exists(Path.Combine(AppData, "nvda", "addons", "USA", "manifest.ini")));
-                Until(() => File.ReadAllText(nvdaIni).Contains("[[usa]]"));
-                var lines = File.ReadAllLines(nvdaIni);
+                var lines = LinesOnceLonger(nvdaIni, length);
                 Assert.Equal(new[] { "[vision]", "\t[[usa]]", "\t\tmagnificationLevel = 2.0" }, lines.Skip(3).Take(3));
                 Assert.Equal(new[] { "\t[[NVDAHighlighter]]", "\t\thighlightFocus = True", "[speech]", "\tsynth = espeak" }, lines.Skip(lines.Length - 4));
             }
             // an add-on that is no archive is reported; an nvda.ini without [vision] gets one at its end
             var noVision = new[] { "schemaVersion = 2", "[general]", "\tlanguage = Windows", "\tsaveConfigurationOnExit = True", "[speech]", "\tsynth = espeak" };
             File.WriteAllLines(nvdaIni, noVision);
+            length = new FileInfo(nvdaIni).Length;
             using (var form = StartWith(Ini.Replace("{0}/magnifier.nvda-addon", "{0}/future.exe"), "-C", "DE"))
             {
                 Get<Button>(form, "btnContinue").PerformClick();
@@ -173,8 +174,7 @@ namespace BrariRel.Tests
                 Get<Button>(form, "btnNextToDownload").PerformClick();
                 Until(() => Get<Button>(form, "btnStartInstall").Enabled);
                 Assert.Contains("magnifier.nvda-addon", MessageText(Get<Button>(form, "btnStartInstall").PerformClick));
-                Until(() => File.ReadAllText(nvdaIni).Contains("[[usa]]"));
-                var lines = File.ReadAllLines(nvdaIni);
+                var lines = LinesOnceLonger(nvdaIni, length);
                 Assert.Equal(noVision.Concat(new[] { "[vision]", "\t[[usa]]", "\t\tmagnificationLevel = 2.0" }), lines.Take(9));
                 Assert.Equal(16, lines.Length);
             }
