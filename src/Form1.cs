@@ -866,8 +866,8 @@ namespace BrariRel
             string nvdaConfig = Path.Combine(Environment.ExpandEnvironmentVariables("%AppData%"), "nvda", "nvda.ini");
             WriteLog("USA installed, update nvda.ini: "+nvdaConfig);
             //we need to change settings in nvda.ini for USA. Wait up to 3 minutes for nvda.ini to be present
-            int tries = 180;
-            var token = new CancellationTokenSource(TimeSpan.FromSeconds(tries)).Token;
+            int timeoutSeconds = 180;
+            var token = new CancellationTokenSource(TimeSpan.FromSeconds(timeoutSeconds)).Token;
             bool nvdaIniFound = false;
             while (!token.IsCancellationRequested)
             {

@@ -137,8 +137,8 @@ namespace BrariRel
             foreach (var line in lines)
             {
                 // Shorter lines are compared whole, so Substring cannot throw.
-                string test = line.Length >= 6 ? line.Substring(0, 6) : line;
-                if (test == "name =")
+                string lineStart = line.Length >= 6 ? line.Substring(0, 6) : line;
+                if (lineStart == "name =")
                 {
                     string name = line.Substring(6).Trim();
                     name = name.Replace("\"", "");

@@ -93,11 +93,11 @@ namespace BrariRel.Model
 
             //settings per package
             WriteLog("Read packages");
-            bool b = true;
+            bool packageFound = true;
             int i = 1;
             // Reads Package1, Package2, ... in order and stops at the first section with no keys,
             // so numbering must run from 1 without gaps.
-            while (b)
+            while (packageFound)
             {
                 string packageIni = string.Format("Package{0}", i);
                 KeyDataCollection packageSettings = data[packageIni];
@@ -127,7 +127,7 @@ namespace BrariRel.Model
                         throw new Exception(string.Format("Error in ini file for package {0}", i));
                     }
                 }
-                b = packageSettings.Count != 0;
+                packageFound = packageSettings.Count != 0;
 
                 i++;
             }
